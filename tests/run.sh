@@ -11,11 +11,11 @@ check() { if [ "$2" = "$3" ]; then pass=$((pass + 1)); else fail=$((fail + 1)); 
 
 cp tests/log.xml "$tmp/log.xml"
 mono "$exe" "$tmp/log.xml" </dev/null >/dev/null
-check conversion "$(cat tests/expected.xml)" "$(cat "$tmp/actions_res.xml" 2>&1)"
+check conversion "" "$(diff tests/expected.xml "$tmp/actions_res.xml" 2>&1)"
 
 check usage "use: Program.exe codeswarmlog.xml" "$(mono "$exe" </dev/null)"
 
-rm "$tmp/actions_res.xml"
+rm -f "$tmp/actions_res.xml"
 out=$(mono "$exe" "$tmp/missing.xml" </dev/null 2>&1)
 check "missing log" "0||" "$?|$out|$(ls "$tmp" | grep actions_res)"
 
