@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Windows.Forms;
 using System.IO;
+using System.Security;
 
 namespace ConsoleApplication2
 {
@@ -59,7 +60,7 @@ namespace ConsoleApplication2
                     // Placeholders are out of order on purpose: {3} is the filename and {2} is the
                     // action.
                     NewLog.WriteLine(@"		<event date=""{0}"" author=""{1}"" filename=""{3}"" action=""{2}"" comment=""""/>", 
-                        item["date"],item["author"],item["action"],item["filename"]);
+                        item["date"], SecurityElement.Escape(item["author"].ToString()), SecurityElement.Escape(item["action"].ToString()), SecurityElement.Escape(item["filename"].ToString()));
 
                     Console.CursorTop = 1;
                     Console.CursorLeft = 1;
