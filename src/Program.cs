@@ -46,7 +46,7 @@ namespace ConsoleApplication2
             }
 
             int Index = 0;
-            string[] Space = new[] { "\\", "|", "/", "—" };
+            string[] Spinner = new[] { "\\", "|", "/", "—" };
 
             using (StreamWriter NewLog = new StreamWriter(codeswarmLog.Directory + @"\actions_res.xml"))
             {
@@ -64,9 +64,9 @@ namespace ConsoleApplication2
 
                     Console.CursorTop = 1;
                     Console.CursorLeft = 1;
-                    Console.Write(Space[Index]);
+                    Console.Write(Spinner[Index]);
                     // Wraps back to 0 after the fourth glyph so the spinner cycles.
-                    Index = (Index >= Space.Length - 1) ? 0 : Index + 1;
+                    Index = (Index >= Spinner.Length - 1) ? 0 : Index + 1;
 	            }
                
                 NewLog.WriteLine("	</file_events>");
