@@ -27,14 +27,14 @@ namespace ConsoleApplication2
 
             dsCodeSwarm.ReadXml(args[0]);
 
-            BindingSource rtCodeSwarm = new BindingSource();
-            rtCodeSwarm.DataSource = dsCodeSwarm;
-            rtCodeSwarm.DataMember = "event";
-            rtCodeSwarm.Sort = "filename,date";
+            BindingSource bsCodeSwarm = new BindingSource();
+            bsCodeSwarm.DataSource = dsCodeSwarm;
+            bsCodeSwarm.DataMember = "event";
+            bsCodeSwarm.Sort = "filename,date";
 
             IDictionary<object, long> dctFiles = new Dictionary<object, long>();
 
-            foreach (DataRowView item in rtCodeSwarm)
+            foreach (DataRowView item in bsCodeSwarm)
 	        {
                 long dat = long.Parse(item["date"].ToString().Trim());
                 // Rows arrive sorted by filename then date, so each file's deletion is seen before
@@ -52,7 +52,7 @@ namespace ConsoleApplication2
             {
                 NewLog.WriteLine("<?xml version=\"1.0\"?>\n\t<file_events>");
                 
-                foreach (DataRowView item in rtCodeSwarm)
+                foreach (DataRowView item in bsCodeSwarm)
 	            {
                     // Every deletion row of a file gets the file's final stored value, not only
                     // the last deletion.
